@@ -45,10 +45,6 @@ namespace RENVILIX.FsDatabase.Core
         /// adding members.
         /// </summary>
         enumDbConnAccess=1,
-        /// <summary>
-        /// No Oracle helper is in this source set, yet the SQL Server helper queries user_views and
-        /// rewrites to length, substr, sysdate and ||, which are Oracle names.
-        /// </summary>
         enumDbConnOracle=2,
         enumDbConnSqlServer=3
     }

@@ -104,7 +104,7 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 OpenConnection();
-                string strCommand = @"SELECT COLUMN_NAME FROM ALL_TAB_COLS WHERE TABLE_NAME = '" + strTableName.Replace("'", "''") + @"'";
+                string strCommand = @"SELECT COLUMN_NAME FROM ALL_TAB_COLS WHERE TABLE_NAME = '" + strTableName.ToUpper().Replace("'", "''") + @"'";
                 DataTable dt = GetQueryTable(strCommand);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -297,12 +297,13 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 string strSQL = @" alter table " + strTableName + " modify(" + fsTableField.FieldName + " ";
-                strSQL += CastFieldTypeToOracle(fsTableField.FieldType) + ")";
+                strSQL += CastFieldTypeToOracle(fsTableField.FieldType) + " ";
                 if (!fsTableField.IsNullable) strSQL += "not null ";
                 if (!fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
                 {
                     strSQL += fsTableField.strOthers;
                 }
+                strSQL += ")";
                 ExecuteNonQuery(strSQL);
                 bResult = true;
             }
@@ -489,7 +490,7 @@ namespace RENVILIX.FsDatabase.Core
 
             if (strSQL.Contains(@"FSUPPERSTR")) strSQL = strSQL.Replace(@"FSUPPERSTR", @"upper");
 
-            if (strSQL.Contains(@"FSFINDSTR")) strSQL = strSQL.Replace(@"FSFINDSTR", @"charindex");
+            if (strSQL.Contains(@"FSFINDSTR")) strSQL = strSQL.Replace(@"FSFINDSTR", @"instr");
 
 
             //根据ORACLE的SQL语句的写法更改like 语句

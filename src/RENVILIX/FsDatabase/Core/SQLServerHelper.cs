@@ -65,13 +65,13 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 OpenConnection();
-                // The name is upper-cased before comparison, so a match depends on the catalog
-                // storing view names in upper case. Unlike the table check, a null name throws
-                // here and is reported through the catch.
-                string strSQL = "select count(*) from user_views " +
-                                "where view_name='" + strViewName.ToUpper().Replace("'", "''") + "' ";
+                // Views are kept in sysobjects with xtype 'V'; the name is passed as a parameter.
+                SqlCommand pCmd = GetCommand("select count(*) from sysobjects " +
+                                             "where xtype='V' and id=object_id(@ViewName)") as SqlCommand;
+                pCmd.Parameters.Add("@ViewName", SqlDbType.NVarChar).Value = strViewName;
 
-                int nResult = Convert.ToInt32(ExecuteScalar(strSQL));
+                int nResult = Convert.ToInt32(pCmd.ExecuteScalar());
+                CloseConnection();
 
                 if (nResult == 1)
                 {
@@ -98,8 +98,29 @@ namespace RENVILIX.FsDatabase.Core
         /// <param name="strColumnName">字段名</param>
         public override bool IsExistsColumn(string strTableName, string strColumnName)
         {
-            // Every table and column pair is reported as existing; no query is sent.
-            bool blnIsExists = true;
+            bool blnIsExists = false;
+            try
+            {
+                OpenConnection();
+
+                // TOP 1 limits the rows read; only the column schema of the result is used.
+                string strSQL = "select top 1 * from " + strTableName;
+                DataTable pTable = GetQueryTable(strSQL);
+
+                for (int i = 0; i < pTable.Columns.Count; i++)
+                {
+                    if (pTable.Columns[i].ColumnName.ToUpper() == strColumnName.ToUpper())
+                    {
+                        blnIsExists = true;
+                        break;
+                    }
+                }
+            }
+            catch
+            {
+                // A missing table reads as "column absent".
+                HandleError.AddErrorMsg(new Exception());
+            }
 
             return blnIsExists;
         }
@@ -306,7 +327,25 @@ namespace RENVILIX.FsDatabase.Core
         public override bool DeleteTableField(string strTableName, string strFieldName)
         {
             bool blnSuccess = false;
-            // Always reports failure without touching the table.
+            try
+            {
+                if (IsExistsTable(strTableName))
+                {
+                    // The last remaining column of a table is never dropped.
+                    DataTable dt = GetQueryTable("select * from " + strTableName);
+                    if (dt != null && dt.Columns.Count > 1)
+                    {
+                        ExecuteNonQuery(" alter table " + strTableName + " drop column " + strFieldName + " ");
+
+                        blnSuccess = true;
+                    }
+                }
+            }
+            catch
+            {
+                blnSuccess = false;
+            }
+
             return blnSuccess;
         }
 
@@ -370,10 +409,22 @@ namespace RENVILIX.FsDatabase.Core
         /// <returns></returns>
         public override int GetCurrentMaxID(string strTableName, string strFieldName)
         {
-            // Always returns -1 with an error recorded; callers must treat -1 as "no ID
-            // available".
-            HandleError.AddErrorMsg(new Exception("程序中没有生成该列最大值的代码！"));
-            return -1;
+            try
+            {
+                object objResult = ExecuteScalar("select Max(" + strFieldName + ")  from " + strTableName);
+
+                // An empty table gives DBNull from MAX, so numbering starts at 1; otherwise the next
+                // free value, the maximum plus one, is returned.
+                if (objResult == System.DBNull.Value || objResult == null)
+                    return 1;
+
+                return (Convert.ToInt32(objResult) + 1);
+            }
+            catch
+            {
+                HandleError.AddErrorMsg(new Exception("字段类型错误！"));
+                return -1;
+            }
         }
 
 
@@ -427,6 +478,7 @@ namespace RENVILIX.FsDatabase.Core
                     pConn.Open();
 
                 SqlCommand pCmd = new SqlCommand(strSQL, pConn);
+                pCmd.Transaction = m_DbCommand.Transaction as SqlTransaction;
                 // The parameter name must match the placeholder in strSQL, including the "@"
                 // prefix that SqlClient expects.
                 pCmd.Parameters.Add(strBlobFieldName, SqlDbType.Binary).Value = byteFile;
@@ -481,6 +533,7 @@ namespace RENVILIX.FsDatabase.Core
             strConnectionStr += CON_strConnTimeOut;
 
             m_Connection = new SqlConnection(strConnectionStr);
+            m_DbCommand = m_Connection.CreateCommand();
         }
 
         /// <summary>
@@ -492,13 +545,13 @@ namespace RENVILIX.FsDatabase.Core
             // Portable FS placeholders are replaced by plain text replacement, so a placeholder
             // inside a string literal or an identifier is also rewritten.
             if (strSQL.Contains("FSLENGTH"))
-                strSQL = strSQL.Replace("FSLENGTH", "length");
+                strSQL = strSQL.Replace("FSLENGTH", "len");
             if (strSQL.Contains("FSSUBSTR"))
-                strSQL = strSQL.Replace("FSSUBSTR", "substr");
+                strSQL = strSQL.Replace("FSSUBSTR", "substring");
             if (strSQL.Contains("FSSYSDATE"))
-                strSQL = strSQL.Replace("FSSYSDATE", "sysdate");
+                strSQL = strSQL.Replace("FSSYSDATE", "getdate()");
             if (strSQL.Contains("FSCONNECTSTR"))
-                strSQL = strSQL.Replace("FSCONNECTSTR", "||");
+                strSQL = strSQL.Replace("FSCONNECTSTR", "+");
             if (strSQL.Contains("FSLOWERSTR"))
                 strSQL = strSQL.Replace("FSLOWERSTR", "lower");
             if (strSQL.Contains("FSUPPERSTR"))
@@ -536,9 +589,11 @@ namespace RENVILIX.FsDatabase.Core
         /// </summary>
         protected override DbCommand GetCommand(string strSQL)
         {
-            // A new command is created on each call, bound to the shared connection but with no
-            // transaction attached.
-            return new SqlCommand(strSQL, m_Connection as SqlConnection);
+            // A new command is created on each call, bound to the shared connection and joined to the
+            // transaction set on the shared command.
+            SqlCommand pCmd = new SqlCommand(strSQL, m_Connection as SqlConnection);
+            pCmd.Transaction = m_DbCommand.Transaction as SqlTransaction;
+            return pCmd;
         }
 
         /// <summary>
@@ -546,7 +601,10 @@ namespace RENVILIX.FsDatabase.Core
         /// </summary>
         protected override DbDataAdapter GetDbDataAdapter(string strSQL)
         {
-            return new SqlDataAdapter(strSQL, m_Connection as SqlConnection);
+            SqlDataAdapter dataAdapter = new SqlDataAdapter(strSQL, m_Connection as SqlConnection);
+            dataAdapter.SelectCommand.Transaction = m_DbCommand.Transaction as SqlTransaction;
+
+            return dataAdapter;
         }
 
         /// <summary>
