@@ -155,11 +155,12 @@ namespace FsDatabase.Tests
         public void TableFields_AreAddedDeletedAndAltered(enumDbConnType type)
         {
             using var db = new TestDatabase();
-            IFsDBHelper helper = db.WithTable(type, "12");
-            Assert.True(helper.AddTableField(Table, Field("AGE", "INTEGER")));
+            IFsDBHelper helper = db.WithTable(type);
+            Assert.True(helper.AddTableField(Table, Field("AGE", "INTEGER", false)));
             Assert.True(helper.IsExistsColumn(Table, "AGE"));
             Assert.True(helper.DeleteTableField(Table, "AGE"));
             Assert.False(helper.IsExistsColumn(Table, "AGE"));
+            Assert.True(helper.ExecuteNonQuery("insert into FS_ITEMS(ID, NAME) values (1, '12')"));
 
             Assert.True(helper.AlterColumnTypeInfo(Table, "NAME", Field("NAME", "INTEGER", false, "")));
             Assert.True(helper.IsColumnTypeSame(Table, "NAME", "INTEGER"));
