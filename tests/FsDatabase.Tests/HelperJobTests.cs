@@ -145,6 +145,7 @@ namespace FsDatabase.Tests
             using var db = new TestDatabase();
             IFsDBHelper helper = db.WithTable(type);
             Assert.True(helper.IsExistsTable(Table));
+            Assert.False(helper.CreateTable(Table, new[] { Field("ID", "INTEGER") }));
             Assert.True(helper.DropTable(Table));
             Assert.False(helper.IsExistsTable(Table));
             Assert.False(helper.DropTable(Table));

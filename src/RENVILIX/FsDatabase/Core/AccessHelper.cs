@@ -194,8 +194,8 @@ namespace RENVILIX.FsDatabase.Core
 
                 strSQL = strSQL.Substring(0, strSQL.Length - 1);
                 strSQL += ")";
-                // Unlike the SQL Server version, the execution result is returned, and true is
-                // passed as the IsCommonSql argument.
+                // The execution result is returned, and true is passed as the IsCommonSql
+                // argument.
                 blnSuccess = ExecuteNonQuery(strSQL, true);
             }
             catch

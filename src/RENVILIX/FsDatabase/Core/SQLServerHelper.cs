@@ -189,9 +189,7 @@ namespace RENVILIX.FsDatabase.Core
                 // as false.
                 strSQL = strSQL.Substring(0, strSQL.Length - 1);
                 strSQL += ")";
-                // The ExecuteNonQuery result is ignored, so this method returns true unless an
-                // exception escapes.
-                ExecuteNonQuery(strSQL);
+                blnSuccess = ExecuteNonQuery(strSQL);
             }
             catch
             {
