@@ -26,9 +26,12 @@ namespace System.Data.SqlClient
             => Execute("create temp view if not exists sysobjects as select name, rowid as id, case type when 'table' then 'U' else 'V' end as xtype "
                 + "from main.sqlite_master where type in ('table', 'view') and name not like 'sqlite%'");
 
-        /// <summary>object_id(name) looks the name up in sysobjects, without regard to case.</summary>
+        /// <summary>A string literal, or a "+" outside literals with a literal on either side.</summary>
+        private static readonly Regex JoinSql = new Regex(@"'(?:[^']|'')*'|(?<='\s*)\+|\+(?=\s*')");
+
+        /// <summary>A "+" beside a string literal joins strings ("||"); object_id(name) looks the name up in sysobjects, without regard to case.</summary>
         internal override string Translate(string sql, SqliteCommand command)
-            => AlterColumn(AlterColumnSql.Match(sql)) ?? OutsideLiterals(Top(sql), part =>
+            => AlterColumn(AlterColumnSql.Match(sql)) ?? OutsideLiterals(Top(JoinSql.Replace(sql, m => m.Value == "+" ? "||" : m.Value)), part =>
                 Regex.Replace(part, @"\bobject_id\s*\(", "(select id from sysobjects where name collate nocase = ", Sql));
     }
 

@@ -128,6 +128,7 @@ namespace FsDatabase.Tests
             Assert.NotEqual(System.DBNull.Value, row["D"]);
 
             Assert.Equal(5, System.Convert.ToInt32(helper.ExecuteScalar("select FSLENGTH(NAME) from FS_ITEMS", true)));
+            Assert.Equal("Alpha!", helper.ExecuteScalar("select NAME FSCONNECTSTR '!' from FS_ITEMS", true));
             Assert.True(helper.ExecuteNonQuery("update FS_ITEMS set NAME = FSUPPERSTR(NAME)", true));
             using (DbDataReader reader = helper.GetQueryReader("select FSLOWERSTR(NAME) from FS_ITEMS", true))
                 Assert.True(reader.Read() && reader.GetString(0) == "alpha");
