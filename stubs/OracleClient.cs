@@ -41,8 +41,11 @@ create temp view if not exists DUAL as select 'X' as DUMMY;";
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => new OracleTransaction(this, isolationLevel);
         protected override void OnOpen() => Execute(Catalog);
 
+        /// <summary>A name qualified with the connection's own user names that user's object, as in Oracle.</summary>
         internal override string Translate(string sql, SqliteCommand command)
         {
+            sql = OutsideLiterals(sql, part => Regex.Replace(part, @"\b(\w+)\.(?=\w)",
+                m => string.Equals(m.Groups[1].Value, UserId, StringComparison.OrdinalIgnoreCase) ? "" : m.Value));
             Match sequence = CreateSequenceSql.Match(sql);
             if (sequence.Success)
             {

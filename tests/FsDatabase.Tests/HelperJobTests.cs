@@ -202,6 +202,11 @@ namespace FsDatabase.Tests
             Assert.True(first > 0);
             Assert.True(helper.ExecuteNonQuery("insert into FS_ITEMS(ID, NAME) values (41, 'x')"));
             Assert.Equal(42, helper.GetCurrentMaxID(Table, "ID"));
+            if (type != enumDbConnType.enumDbConnOracle)
+                return;
+            // Oracle: a table named with the connection's own user (scott) is that user's table.
+            Assert.True(helper.ExecuteNonQuery("insert into FS_ITEMS(ID, NAME) values (99, 'y')"));
+            Assert.Equal(100, helper.GetCurrentMaxID("SCOTT." + Table, "ID"));
         }
 
         [Theory]
