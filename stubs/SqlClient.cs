@@ -18,6 +18,8 @@ namespace System.Data.SqlClient
             Inner.CreateFunction("getdate", () => DateTime.Now);
         }
 
+        /// <summary>As on SQL Server, Server and Data Source name the server and Initial Catalog the database.</summary>
+        protected override string DatabaseKey => "Initial Catalog";
         protected override DbCommand CreateDbCommand() => new SqlCommand(null, this);
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => new SqlTransaction(this, isolationLevel);
 

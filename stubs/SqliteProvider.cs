@@ -12,7 +12,7 @@ using Microsoft.Data.Sqlite;
 
 namespace FsDatabase.ProviderStubs
 {
-    /// <summary>A connection to the SQLite file named by the connection string's Data Source.</summary>
+    /// <summary>A connection to the SQLite file named by the connection string's Data Source, or the key that DatabaseKey gives.</summary>
     public abstract class SqliteStubConnection : DbConnection
     {
         internal const RegexOptions Sql = RegexOptions.IgnoreCase | RegexOptions.Singleline;
@@ -26,6 +26,9 @@ namespace FsDatabase.ProviderStubs
 
         protected SqliteStubConnection(string connectionString) => ConnectionString = connectionString;
 
+        /// <summary>The connection string's key that names the database, here its SQLite file.</summary>
+        protected virtual string DatabaseKey => "Data Source";
+
         public override string ConnectionString
         {
             get => connectionString;
@@ -34,7 +37,7 @@ namespace FsDatabase.ProviderStubs
                 connectionString = value;
                 var keys = new DbConnectionStringBuilder { ConnectionString = value };
                 UserId = keys.TryGetValue("User ID", out object user) ? (string)user : "";
-                Inner.ConnectionString = new SqliteConnectionStringBuilder { DataSource = (string)keys["Data Source"], Pooling = false }.ToString();
+                Inner.ConnectionString = new SqliteConnectionStringBuilder { DataSource = (string)keys[DatabaseKey], Pooling = false }.ToString();
             }
         }
 

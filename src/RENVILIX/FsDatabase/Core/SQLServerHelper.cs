@@ -511,12 +511,12 @@ namespace RENVILIX.FsDatabase.Core
                 return;
             }
 
-            // Exactly four values are required, in the order server, data source, user ID,
+            // Exactly four values are required, in the order server, database, user ID,
             // password; any other count records an error and leaves m_Connection unset.
             if (dbConnPars.Length == 4)
             {
                 strConnectionStr = "Server = " + dbConnPars[0] + ";";
-                strConnectionStr += "Data Source = " + dbConnPars[1] + ";";
+                strConnectionStr += "Initial Catalog = " + dbConnPars[1] + ";";
                 strConnectionStr += "User ID = " + dbConnPars[2] + ";";
                 strConnectionStr += "Password = " + dbConnPars[3] + ";";
             }
