@@ -66,7 +66,7 @@ namespace FsDatabase.Tests
             Assert.False(helper.ExecuteNonQuery("update NO_TABLE set NAME = 'x'", ref error));
             Assert.Contains("NO_TABLE", error);
             Assert.Contains("NO_TABLE", db.Errors);
-            Assert.Equal(ConnectionState.Open, helper.GetDbConnection().State);
+            Assert.Equal(ConnectionState.Closed, helper.GetDbConnection().State);
         }
 
         [Theory]
@@ -216,6 +216,8 @@ namespace FsDatabase.Tests
             using var db = new TestDatabase();
             IFsDBHelper helper = db.WithTable(type, "alpha");
             Assert.True(helper.CheckSQLValidity("update FS_ITEMS set NAME = 'beta' where ID = 1"));
+            Assert.Equal(ConnectionState.Closed, helper.GetDbConnection().State);
+            Assert.Equal("alpha", helper.ExecuteScalar("select NAME from FS_ITEMS where ID = 1"));
             Assert.False(helper.CheckSQLValidity("update FS_ITEMS set NONE = 1"));
             Assert.True(helper.CheckSQLConditionValidity(Table, "ID > 0 and NAME = 'beta'"));
             Assert.False(helper.CheckSQLConditionValidity(Table, "NONE = 1"));

@@ -107,6 +107,7 @@ namespace RENVILIX.FsDatabase.Core
             catch (System.Exception e)
             {
                 strError = "数据库连接失败！ " + e.Message.ToString();
+                HandleError.AddErrorMsg(new System.Exception(strError));
             }
             return strError;
         }
@@ -115,7 +116,7 @@ namespace RENVILIX.FsDatabase.Core
         /// </summary>
         public void CloseConnection()
         {
-            if (null == m_DbCommand.Transaction)
+            if (null == m_DbCommand?.Transaction)
             {
                 if (m_Connection != null &&
                 m_Connection.State == ConnectionState.Open)
@@ -166,6 +167,7 @@ namespace RENVILIX.FsDatabase.Core
             catch (System.Exception ex)
             {
                 HandleError.AddErrorMsg(ex);
+                CloseConnection();
             }
             return obj;
 
@@ -207,6 +209,7 @@ namespace RENVILIX.FsDatabase.Core
             catch (System.Exception ex)
             {
                 HandleError.AddErrorMsg(ex);
+                CloseConnection();
             }
             return bResult;
         }
@@ -233,6 +236,7 @@ namespace RENVILIX.FsDatabase.Core
             {
                 HandleError.AddErrorMsg(ex);
                 strError = ex.Message.ToString();
+                CloseConnection();
             }
             return bResult;
         }
@@ -334,6 +338,7 @@ namespace RENVILIX.FsDatabase.Core
             catch (System.Exception ex)
             {
                 HandleError.AddErrorMsg(ex);
+                CloseConnection();
                 return null;
             }
         }
@@ -441,12 +446,31 @@ namespace RENVILIX.FsDatabase.Core
                 OpenConnection();
                 DbCommand sc = GetCommand(strSQL);
                 if (null != sc)
-                    sc.ExecuteNonQuery();
+                {
+                    //未共享事务时，在自己的事务中执行后回滚，只检查而不修改数据
+                    DbTransaction pCheckTransaction = (null == sc.Transaction) ? m_Connection.BeginTransaction() : null;
+                    if (null != pCheckTransaction)
+                        sc.Transaction = pCheckTransaction;
+                    try
+                    {
+                        sc.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        if (null != pCheckTransaction)
+                        {
+                            pCheckTransaction.Rollback();
+                            sc.Transaction = null;
+                        }
+                    }
+                }
+                CloseConnection();
                 bResult = true;
             }
             catch
             {
                 HandleError.AddErrorMsg(new System.Exception());
+                CloseConnection();
             }
             return bResult;
         }
@@ -481,11 +505,13 @@ namespace RENVILIX.FsDatabase.Core
                 DbCommand sc = GetCommand(strSql);
                 if (null != sc)
                     sc.ExecuteNonQuery();
+                CloseConnection();
                 bResult = true;
             }
             catch
             {
                 HandleError.AddErrorMsg(new System.Exception());
+                CloseConnection();
             }
             return bResult;
         }
@@ -518,10 +544,10 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 byte[] byteData = GetBlobToByteArray(strSQL, strFieldName);
-                if (File.Exists(strFilePath))
-                    File.Delete(strFilePath);
                 if (byteData == null)
                     return false;
+                if (File.Exists(strFilePath))
+                    File.Delete(strFilePath);
 
                 using (FileStream fs = new FileStream(strFilePath, FileMode.Create))
                 {
@@ -552,10 +578,12 @@ namespace RENVILIX.FsDatabase.Core
                     if (dbReader.Read())
                         byteData = (byte[])dbReader[strFieldName];
                 }
+                CloseConnection();
             }
             catch
             {
                 HandleError.AddErrorMsg(new System.Exception());
+                CloseConnection();
             }
             return byteData;
         }
