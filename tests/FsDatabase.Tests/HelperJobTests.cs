@@ -158,13 +158,19 @@ namespace FsDatabase.Tests
         {
             using var db = new TestDatabase();
             IFsDBHelper helper = db.WithTable(type);
+            // Oracle: a table named with the connection's own user (scott) is that user's table.
+            string qualified = type == enumDbConnType.enumDbConnOracle ? "SCOTT." + Table : Table;
             Assert.True(helper.AddTableField(Table, Field("AGE", "INTEGER", false)));
-            Assert.True(helper.IsExistsColumn(Table, "AGE"));
-            Assert.True(helper.DeleteTableField(Table, "AGE"));
+            Assert.True(helper.IsExistsColumn(qualified, "AGE"));
+            Assert.True(helper.DeleteTableField(qualified, "AGE"));
             Assert.False(helper.IsExistsColumn(Table, "AGE"));
             Assert.True(helper.ExecuteNonQuery("insert into FS_ITEMS(ID, NAME) values (1, '12')"));
+            // Statements that fail are reported as failures.
+            Assert.False(helper.AddTableField(Table, Field("NAME", "INTEGER")));
+            Assert.False(helper.DeleteTableField(Table, "NONE"));
+            Assert.False(helper.AlterColumnTypeInfo(Table, "NONE", Field("NONE", "INTEGER")));
 
-            Assert.True(helper.AlterColumnTypeInfo(Table, "NAME", Field("NAME", "INTEGER", false, "")));
+            Assert.True(helper.AlterColumnTypeInfo(Table, "NAME", Field("NAME", "INTEGER", false, null)));
             Assert.True(helper.IsColumnTypeSame(Table, "NAME", "INTEGER"));
             Assert.Equal(12, System.Convert.ToInt32(helper.ExecuteScalar("select NAME from FS_ITEMS")));
             Assert.False(helper.ExecuteNonQuery("insert into FS_ITEMS(ID) values (2)"));
@@ -190,6 +196,10 @@ namespace FsDatabase.Tests
             Assert.False(helper.IsExistsColumn("FS_NONE", "ID"));
             Assert.True(helper.IsColumnTypeSame(Table, "NAME", "VARCHAR(20)"));
             Assert.False(helper.IsColumnTypeSame(Table, "NAME", "INTEGER"));
+            Assert.True(helper.CreateTable("FS_PRICES", new[] { Field("PRICE", "DECIMAL(10,2)") }));
+            Assert.True(helper.IsColumnTypeSame("FS_PRICES", "PRICE", "DECIMAL(10,2)"));
+            Assert.True(helper.AddTableField("FS_PRICES", Field("COST", "decimal(10,2)")));
+            Assert.True(helper.IsColumnTypeSame("FS_PRICES", "COST", "DECIMAL(10,2)"));
         }
 
         [Theory]

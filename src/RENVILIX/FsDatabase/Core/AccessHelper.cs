@@ -41,9 +41,9 @@ namespace RENVILIX.FsDatabase.Core
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                HandleError.AddErrorMsg(new Exception());
+                HandleError.AddErrorMsg(ex);
             }
 
             return strTableNames;
@@ -174,9 +174,8 @@ namespace RENVILIX.FsDatabase.Core
                 for (int i = 0; i < fsTableFields.Length; i++) {
                     FsStructField fsTableField = fsTableFields[i];
                     strSQL += fsTableField.FieldName + " ";
-                    // Any type containing DECIMAL becomes double in Access, but only here.
-                    // AddTableField and AlterColumnTypeInfo pass the mapped type through, so
-                    // "NUMBER" in those paths becomes Decimal rather than double.
+                    // Any type containing DECIMAL becomes double in Access, as CastFieldTypeToAccess
+                    // also maps it for AddTableField, AlterColumnTypeInfo and IsColumnTypeSame.
                     if (fsTableField.FieldType.ToUpper().Contains("DECIMAL"))
                     {
                         strSQL += " double ";
@@ -226,10 +225,7 @@ namespace RENVILIX.FsDatabase.Core
                     strSQL += "not null ";
                 strSQL += fsTableField.strOthers;
 
-                // A false return from ExecuteNonQuery is ignored; only an exception gives false.
-                ExecuteNonQuery(strSQL);
-
-                blnSuccess = true;
+                blnSuccess = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -264,9 +260,7 @@ namespace RENVILIX.FsDatabase.Core
                         // 依次填写字段属性值
                         strSQL = " alter table " + strTableName + " drop column " + strFieldName + " ";
 
-                        ExecuteNonQuery(strSQL);
-
-                        blnSuccess = true;
+                        blnSuccess = ExecuteNonQuery(strSQL);
                     }
                 }
             }
@@ -293,9 +287,8 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 string strOrigColumnType = CastFieldTypeToAccess(strNewColumnType);
-                // The same type mapping as AddTableField, then a .NET name. Access DECIMAL columns
-                // created through CreateTable are double, so their DataType is System.Double and a
-                // DECIMAL or NUMBER check against them returns false.
+                // The same type mapping as AddTableField, then a .NET name: DECIMAL columns are
+                // double, so a DECIMAL check expects System.Double.
                 strOrigColumnType = CastAccessFieldTypeToDotNet(strOrigColumnType);
 
                 DataTable pTable = GetQueryTable("select * from " + strTableName);
@@ -341,13 +334,11 @@ namespace RENVILIX.FsDatabase.Core
                     strSQL += "not null ";
                 // Text containing PRIMARY is dropped so the key definition is not repeated on
                 // ALTER COLUMN.
-                if (!fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
+                if (null != fsTableField.strOthers && !fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
                 {
                     strSQL += fsTableField.strOthers;
                 }
-                ExecuteNonQuery(strSQL);
-
-                blnSuccess = true;
+                blnSuccess = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -388,6 +379,10 @@ namespace RENVILIX.FsDatabase.Core
             {
                 strOrigColumnType = "System.DateTime";
             }
+            else if (strFieldType.ToUpper().Contains("DOUBLE"))
+            {
+                strOrigColumnType = "System.Double";
+            }
             return strOrigColumnType;
         }
 
@@ -398,12 +393,13 @@ namespace RENVILIX.FsDatabase.Core
         /// <returns></returns>
         private string CastFieldTypeToAccess(string strFieldType)
         {
-            // The test is case-insensitive but Replace is case-sensitive, so only upper-case
-            // NUMBER and BLOB are converted.
+            // DECIMAL becomes double, as in CreateTable; NUMBER and BLOB are converted in any case.
+            if (strFieldType.ToUpper().Contains("DECIMAL"))
+                return "double";
             if (strFieldType.ToUpper().Contains("NUMBER"))
-                strFieldType = strFieldType.Replace("NUMBER", "Decimal");
+                strFieldType = strFieldType.Replace("NUMBER", "Decimal", StringComparison.OrdinalIgnoreCase);
             if (strFieldType.ToUpper().Contains("BLOB"))
-                strFieldType = strFieldType.Replace("BLOB", "Binary");
+                strFieldType = strFieldType.Replace("BLOB", "Binary", StringComparison.OrdinalIgnoreCase);
 
             return strFieldType;
         }
@@ -452,7 +448,7 @@ namespace RENVILIX.FsDatabase.Core
 
             try
             {
-                using (FileStream fs = new FileStream(strFilePath, FileMode.Open))
+                using (FileStream fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read))
                 {
                     Byte[] byteFile = new Byte[fs.Length];
                     // The cast limits files to under 2 GB, and a single Read is trusted to fill

@@ -86,9 +86,9 @@ namespace RENVILIX.FsDatabase.Core
                 else
                     bResult = false;
             }
-            catch
+            catch (System.Exception ex)
             {
-                HandleError.AddErrorMsg(new System.Exception());
+                HandleError.AddErrorMsg(ex);
             }
             return bResult;
         }
@@ -104,7 +104,7 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 OpenConnection();
-                string strCommand = @"SELECT COLUMN_NAME FROM ALL_TAB_COLS WHERE TABLE_NAME = '" + strTableName.ToUpper().Replace("'", "''") + @"'";
+                string strCommand = @"SELECT COLUMN_NAME FROM ALL_TAB_COLS WHERE TABLE_NAME = '" + strTableName.Substring(strTableName.LastIndexOf('.') + 1).ToUpper().Replace("'", "''") + @"'";
                 DataTable dt = GetQueryTable(strCommand);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -210,8 +210,7 @@ namespace RENVILIX.FsDatabase.Core
                 string strSQL = @" alter table " + strTableName + " add " + fsTableField.FieldName + " ";
                 strSQL += CastFieldTypeToOracle(fsTableField.FieldType) + " ";
                 strSQL += fsTableField.strOthers;
-                ExecuteNonQuery(strSQL);
-                bResult = true;
+                bResult = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -232,7 +231,7 @@ namespace RENVILIX.FsDatabase.Core
             {
                 if (IsExistsTable(strTableName))
                 {
-                    string strSQL = "SELECT COUNT(*) FROM USER_TAB_COLUMNS WHERE TABLE_NAME=UPPER('" + strTableName.Replace("'", "''") + "') ";
+                    string strSQL = "SELECT COUNT(*) FROM ALL_TAB_COLS WHERE TABLE_NAME=UPPER('" + strTableName.Substring(strTableName.LastIndexOf('.') + 1).Replace("'", "''") + "') ";
                     object oResult = ExecuteScalar(strSQL);
                     if (null != oResult)
                     {
@@ -240,8 +239,7 @@ namespace RENVILIX.FsDatabase.Core
                         if (iColNumber > 1)
                         {
                             strSQL = @" alter table " + strTableName + " drop column " + strFieldName + " ";
-                            ExecuteNonQuery(strSQL);
-                            bResult = true;
+                            bResult = ExecuteNonQuery(strSQL);
                         }
                     }
                 }
@@ -299,13 +297,12 @@ namespace RENVILIX.FsDatabase.Core
                 string strSQL = @" alter table " + strTableName + " modify(" + fsTableField.FieldName + " ";
                 strSQL += CastFieldTypeToOracle(fsTableField.FieldType) + " ";
                 if (!fsTableField.IsNullable) strSQL += "not null ";
-                if (!fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
+                if (null != fsTableField.strOthers && !fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
                 {
                     strSQL += fsTableField.strOthers;
                 }
                 strSQL += ")";
-                ExecuteNonQuery(strSQL);
-                bResult = true;
+                bResult = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -527,7 +524,7 @@ namespace RENVILIX.FsDatabase.Core
             try
             {
                 //读取数据
-                FileStream fileStream = new FileStream(strFilePath, FileMode.Open);
+                using FileStream fileStream = new FileStream(strFilePath, FileMode.Open, FileAccess.Read);
                 byte[] byteFile = new byte[fileStream.Length];
                 fileStream.Read(byteFile, 0, ((int)fileStream.Length));
                 fileStream.Close();
@@ -569,6 +566,7 @@ namespace RENVILIX.FsDatabase.Core
             {
                 bResult = false;
                 HandleError.AddErrorMsg(ex);
+                CloseConnection();
             }
             return bResult;
         }

@@ -45,11 +45,10 @@ namespace RENVILIX.FsDatabase.Core
                     blnIsExists = false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Failures are recorded with an empty exception, so the cause is lost and the
-                // method returns false as if the table were missing.
-                HandleError.AddErrorMsg(new Exception());
+                // A failed lookup is reported with its cause, and the method returns false.
+                HandleError.AddErrorMsg(ex);
             }
 
             return blnIsExists;
@@ -151,9 +150,9 @@ namespace RENVILIX.FsDatabase.Core
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                HandleError.AddErrorMsg(new Exception());
+                HandleError.AddErrorMsg(ex);
             }
 
             return strTableNames;
@@ -219,11 +218,7 @@ namespace RENVILIX.FsDatabase.Core
                     strSQL += "not null ";
                 strSQL += fsTableField.strOthers;
 
-                // Only an exception turns the result false; a false return from ExecuteNonQuery
-                // still counts as success.
-                ExecuteNonQuery(strSQL);
-
-                blnSuccess = true;
+                blnSuccess = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -300,13 +295,11 @@ namespace RENVILIX.FsDatabase.Core
                     strSQL += "not null ";
                 // Anything in strOthers containing PRIMARY is left out, because ALTER COLUMN is
                 // not used to redefine a key; other attributes are appended.
-                if (!fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
+                if (null != fsTableField.strOthers && !fsTableField.strOthers.ToUpper().Contains("PRIMARY"))
                 {
                     strSQL += fsTableField.strOthers;
                 }
-                ExecuteNonQuery(strSQL);
-
-                blnSuccess = true;
+                blnSuccess = ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -333,9 +326,7 @@ namespace RENVILIX.FsDatabase.Core
                     DataTable dt = GetQueryTable("select * from " + strTableName);
                     if (dt != null && dt.Columns.Count > 1)
                     {
-                        ExecuteNonQuery(" alter table " + strTableName + " drop column " + strFieldName + " ");
-
-                        blnSuccess = true;
+                        blnSuccess = ExecuteNonQuery(" alter table " + strTableName + " drop column " + strFieldName + " ");
                     }
                 }
             }
@@ -387,13 +378,11 @@ namespace RENVILIX.FsDatabase.Core
         /// <returns></returns>
         private string CastFieldTypeToSQLServer(string strFieldType)
         {
-            // Only upper-case NUMBER and BLOB are rewritten: the test is case-insensitive but
-            // Replace is not, so "number" passes the check unchanged. Other type text is passed
-            // through as given.
+            // NUMBER and BLOB are rewritten in any case; other type text is passed through as given.
             if (strFieldType.ToUpper().Contains("NUMBER"))
-                strFieldType = strFieldType.Replace("NUMBER", "Decimal");
+                strFieldType = strFieldType.Replace("NUMBER", "Decimal", StringComparison.OrdinalIgnoreCase);
             if (strFieldType.ToUpper().Contains("BLOB"))
-                strFieldType = strFieldType.Replace("BLOB", "Binary");
+                strFieldType = strFieldType.Replace("BLOB", "Binary", StringComparison.OrdinalIgnoreCase);
 
             return strFieldType;
         }
@@ -439,9 +428,8 @@ namespace RENVILIX.FsDatabase.Core
 
             try
             {
-                // The stream is not in a using block, so if Read or the insert throws before
-                // Close, the file handle stays open until finalization.
-                FileStream fs = new FileStream(strFilePath, FileMode.Open);
+                // The file is only read; the using declaration closes it if Read throws.
+                using FileStream fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read);
                 Byte[] byteFile = new Byte[fs.Length];
                 // The length is cast to int, so files of 2 GB or more cannot be read in one
                 // buffer. A single Read call is trusted to fill it.
