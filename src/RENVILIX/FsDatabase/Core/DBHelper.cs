@@ -106,7 +106,7 @@ namespace RENVILIX.FsDatabase.Core
             }
             catch (System.Exception e)
             {
-                strError = "数据库连接失败！ " + e.Message.ToString();
+                strError = "数据库连接失败！ " + e.Message;
                 HandleError.AddErrorMsg(new System.Exception(strError));
             }
             return strError;
@@ -235,7 +235,7 @@ namespace RENVILIX.FsDatabase.Core
             catch (System.Exception ex)
             {
                 HandleError.AddErrorMsg(ex);
-                strError = ex.Message.ToString();
+                strError = ex.Message;
                 CloseConnection();
             }
             return bResult;
@@ -299,7 +299,6 @@ namespace RENVILIX.FsDatabase.Core
                 DbCommand cmd = GetCommand(strSQL);
                 if (null != cmd)
                 {
-                    string aa = cmd.CommandText;
                     dbReader = cmd.ExecuteReader();
                 }
 
