@@ -1,7 +1,3 @@
-using System.Data.OracleClient;
-using System.Data.SqlClient;
-using System.Data.Common;
-using RENVILIX.FsHandleError.Error;
 namespace RENVILIX.FsDatabase.Core
 {
     public static class FsDBHelperFactory

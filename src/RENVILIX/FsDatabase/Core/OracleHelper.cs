@@ -5,7 +5,6 @@ using System.Data.OracleClient;
 using System.Data;
 using RENVILIX.FsHandleError.Error;
 using System.IO;
-using System.Data.SqlClient;
 namespace RENVILIX.FsDatabase.Core
 {
     class OracleHelper : DBHelper
