@@ -363,10 +363,10 @@ namespace RENVILIX.FsDatabase.Core
                 string strTableNameReal = strTableName;
                 if (null != strTableName && strTableName.Contains("."))
                 {
-                    string[] strs = strTableName.Split(new char[] { '.' });
-                    if (strs.Length == 2)
+                    string[] strTableNames = strTableName.Split(new char[] { '.' });
+                    if (strTableNames.Length == 2)
                     {
-                        strTableNameReal = strs[1];
+                        strTableNameReal = strTableNames[1];
                     }
                 }
                 int iCurMax = 1;
@@ -502,10 +502,10 @@ namespace RENVILIX.FsDatabase.Core
                     strLikeSign = @"LIKE";
                 }
                 int iIndex = strSQL.IndexOf(strLikeSign);
-                string str1 = strSQL.Substring(0, iIndex);
-                string str2 = strSQL.Substring(iIndex);
-                str2 = str2.Replace(@"FSLIKESTR", @"%");
-                strSQL = str1 + str2;
+                string strBefore = strSQL.Substring(0, iIndex);
+                string strAfter = strSQL.Substring(iIndex);
+                strAfter = strAfter.Replace(@"FSLIKESTR", @"%");
+                strSQL = strBefore + strAfter;
             }
             return strSQL;
         }
